@@ -4,7 +4,6 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Threading.Tasks;
 using CentralManagement.Common.Enums;
-using CentralManagement.Common.CustomExceptions;
 using log4net;
 using Velneto.RISr2.Lib.LogWriter;
 using Velneto.RISr2.Lib.util;

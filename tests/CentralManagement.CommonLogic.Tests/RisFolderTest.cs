@@ -1,0 +1,46 @@
+using System;
+using System.IO;
+using CentralManagement.Common.Enums;
+using CentralManagement.CommonLogic;
+using Velneto.RISr2.Lib.LogWriter;
+using Xunit;
+
+// The library keeps static state (ComponentIdentity, the settings, the shared HttpClient).
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace CentralManagement.CommonLogic.Tests
+{
+    /// <summary>
+    /// Gives each test its own RIS folder and runs it as the VoiceRecognitionWCF role of machine M1.
+    /// </summary>
+    public abstract class RisFolderTest : IDisposable
+    {
+        protected readonly string Root = Directory.CreateTempSubdirectory("ris").FullName;
+
+        protected RisFolderTest()
+        {
+            Environment.SetEnvironmentVariable("RIS_DIRECTORY", Root);
+            ComponentIdentity.getInstance().ComponentRole = ComponentRolesEnum.VoiceRecognitionWCF;
+            ComponentIdentity.getInstance().MachineName = "M1";
+        }
+
+        /// <summary>
+        /// Writes a file under the RIS folder, creating its folder, created the given days ago.
+        /// </summary>
+        protected string WriteFile(string relativePath, string text, int daysAgo = 0)
+        {
+            string path = Path.Combine(Root, relativePath);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllText(path, text);
+            File.SetCreationTime(path, DateTime.Now.AddDays(-daysAgo));
+            return path;
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("RIS_LOG_CONFIG", null);
+            LogManager.ResetRepositoryConfiguration();
+            Directory.Delete(Root, true);
+        }
+    }
+}
