@@ -14,18 +14,23 @@ namespace Velneto.RISr2.Lib.LogWriter
     {
         #region Fields
         private static readonly Assembly repositoryAssembly = typeof(LogManager).Assembly;
+        private static readonly ILoggerRepository repository = log4net.LogManager.GetRepository(repositoryAssembly);
         private static readonly ConcurrentDictionary<string, ILog> loggers = new ConcurrentDictionary<string, ILog>();
-        private static bool configured;
+        #endregion
+
+        #region Ctor
+        /// <summary>
+        /// Loads RISLog.config on first use.
+        /// </summary>
+        static LogManager()
+        {
+            Configure();
+        }
         #endregion
 
         #region Public methods
         public static ILog GetCachedLogger(string name)
         {
-            if (!configured)
-            {
-                configured = true;
-                Configure(log4net.LogManager.GetRepository(repositoryAssembly));
-            }
             return loggers.GetOrAdd(name, n => log4net.LogManager.GetLogger(repositoryAssembly, n));
         }
 
@@ -34,15 +39,13 @@ namespace Velneto.RISr2.Lib.LogWriter
         /// </summary>
         public static void ResetRepositoryConfiguration()
         {
-            ILoggerRepository repository = log4net.LogManager.GetRepository(repositoryAssembly);
             repository.ResetConfiguration();
-            Configure(repository);
-            configured = true;
+            Configure();
         }
         #endregion
 
         #region Private methods
-        private static void Configure(ILoggerRepository repository)
+        private static void Configure()
         {
             string configFile = Environment.GetEnvironmentVariable("RIS_LOG_CONFIG");
             if (!String.IsNullOrEmpty(configFile) && File.Exists(configFile))
