@@ -38,7 +38,15 @@ namespace CentralManagement.CommonLogic
                     // time; with 0 days nearly every file is removed.
                     if (DateTime.Now > file.CreationTime.AddDays(daysCleanUpConfiguration))
                     {
-                        file.Delete();
+                        // A file that can't be deleted, such as the active log, is logged and skipped.
+                        try
+                        {
+                            file.Delete();
+                        }
+                        catch (Exception ex)
+                        {
+                            LogManager.GetCachedLogger(CMLoggers.Client.DisplayName()).Error("Failed to delete the log file " + file.FullName + ": " + ex.ToString());
+                        }
                     }
                 }
                 foreach (var i in directory.GetDirectories())

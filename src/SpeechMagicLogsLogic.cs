@@ -33,20 +33,19 @@ namespace CentralManagement.CommonLogic
         {
             try
             {
-                // The active ini file is replaced by a copy of its .Debug template. The read-only
-                // flag is cleared first so Delete can succeed.
+                // The active ini file is overwritten by a copy of its .Debug template, so a missing
+                // template leaves it in place. The read-only flag is cleared first so the copy can
+                // overwrite it.
                 FileInfo file = new FileInfo(SMdirectory + "\\SpeechMagic.InterActive.log.ini");
                 file.IsReadOnly = false;
-                File.Delete(SMdirectory + "\\SpeechMagic.InterActive.log.ini");
-                File.Copy(SMdirectory + "\\SpeechMagic.InterActive.log.ini.Debug", SMdirectory + "\\SpeechMagic.InterActive.log.ini");
+                File.Copy(SMdirectory + "\\SpeechMagic.InterActive.log.ini.Debug", SMdirectory + "\\SpeechMagic.InterActive.log.ini", true);
                 LogManager.GetCachedLogger(CMLoggers.Client.DisplayName()).Debug("Update \"SpeechMagic.InterActive.log.ini\" to debug succeeded");
 
                 // The second file is only switched if the first succeeded; a failure there leaves
                 // the two files at different levels.
                 file = new FileInfo(SMdirectory + "\\SpeechMagic.InterActive.Net.log.ini");
                 file.IsReadOnly = false;
-                File.Delete(SMdirectory + "\\SpeechMagic.InterActive.Net.log.ini");
-                File.Copy(SMdirectory + "\\SpeechMagic.InterActive.Net.log.ini.Debug", SMdirectory + "\\SpeechMagic.InterActive.Net.log.ini");
+                File.Copy(SMdirectory + "\\SpeechMagic.InterActive.Net.log.ini.Debug", SMdirectory + "\\SpeechMagic.InterActive.Net.log.ini", true);
                 LogManager.GetCachedLogger(CMLoggers.Client.DisplayName()).Debug("Update \"SpeechMagic.InterActive.Net.log.ini\" to debug succeeded");
             }
             catch (Exception e)
@@ -63,14 +62,12 @@ namespace CentralManagement.CommonLogic
                 // Same swap as SetDebugLogs, using the .Off templates.
                 FileInfo file = new FileInfo(SMdirectory + "\\SpeechMagic.InterActive.log.ini");
                 file.IsReadOnly = false;
-                File.Delete(SMdirectory + "\\SpeechMagic.InterActive.log.ini");
-                File.Copy(SMdirectory + "\\SpeechMagic.InterActive.log.ini.Off", SMdirectory + "\\SpeechMagic.InterActive.log.ini");
+                File.Copy(SMdirectory + "\\SpeechMagic.InterActive.log.ini.Off", SMdirectory + "\\SpeechMagic.InterActive.log.ini", true);
                 LogManager.GetCachedLogger(CMLoggers.Client.DisplayName()).Debug("Update \"SpeechMagic.InterActive.log.ini\" to Off succeeded");
 
                 file = new FileInfo(SMdirectory + "\\SpeechMagic.InterActive.Net.log.ini");
                 file.IsReadOnly = false;
-                File.Delete(SMdirectory + "\\SpeechMagic.InterActive.Net.log.ini");
-                File.Copy(SMdirectory + "\\SpeechMagic.InterActive.Net.log.ini.Off", SMdirectory + "\\SpeechMagic.InterActive.Net.log.ini");
+                File.Copy(SMdirectory + "\\SpeechMagic.InterActive.Net.log.ini.Off", SMdirectory + "\\SpeechMagic.InterActive.Net.log.ini", true);
                 LogManager.GetCachedLogger(CMLoggers.Client.DisplayName()).Debug("Update \"SpeechMagic.InterActive.Net.log.ini\" to Off succeeded");
             }
             catch (Exception e)

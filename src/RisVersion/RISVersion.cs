@@ -47,7 +47,7 @@ namespace CentralManagement.CommonLogic.RisVersion
             XmlSerializer xmlSerializer = new XmlSerializer(type);
             try
             {
-                using (var fileStream = new FileStream(getRISVersionFilePath(component), FileMode.Open))
+                using (var fileStream = new FileStream(getRISVersionFilePath(component), FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     try
                     {

@@ -23,6 +23,8 @@ namespace CentralManagement.CommonLogic.Tests
             string old = WriteFile("WCF/log/old.log", "a", 5);
             string oldInCore = WriteFile("WCF/log/core/old.log", "b", 5);
             string recent = WriteFile("WCF/log/core/recent.log", "c", 1);
+            // One file that can't be deleted, like the active log, leaves the rest to be cleaned.
+            Lock(WriteFile("WCF/log/active.log", "d", 5));
 
             ComponentLogDirectoryLogic.cleanUpLogDirectory(2);
 
@@ -44,6 +46,10 @@ namespace CentralManagement.CommonLogic.Tests
             Assert.Equal("Prod", server.EnvironmentName);
             Assert.Equal(new System.DateTime(2020, 3, 5, 14, 30, 0), server.VersionUpgradeDate);
             Assert.Equal("7.2", RISClientVersion.getInstance().CommercializedVersion);
+
+            string readOnly = WriteFile("Auth/RISVersion.xml", "<RISServerVersion><CommercializedVersion>8.2</CommercializedVersion></RISServerVersion>");
+            Lock(readOnly);
+            Assert.Equal("8.2", RISVersion.Load(typeof(RISServerVersion), ComponentRolesEnum.AuthServerWCF).CommercializedVersion);
         }
 
         [Fact]

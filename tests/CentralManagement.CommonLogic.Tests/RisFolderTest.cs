@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using CentralManagement.Common.Enums;
 using CentralManagement.CommonLogic;
@@ -16,6 +18,7 @@ namespace CentralManagement.CommonLogic.Tests
     public abstract class RisFolderTest : IDisposable
     {
         protected readonly string Root = Directory.CreateTempSubdirectory("ris").FullName;
+        private readonly List<string> lockedFiles = new List<string>();
 
         protected RisFolderTest()
         {
@@ -36,8 +39,27 @@ namespace CentralManagement.CommonLogic.Tests
             return path;
         }
 
+        /// <summary>
+        /// Makes a file immutable (chattr, as root), so that even root can neither write nor delete it.
+        /// </summary>
+        protected void Lock(string path)
+        {
+            Chattr("+i", path);
+            lockedFiles.Add(path);
+        }
+
+        private static void Chattr(string flag, string path)
+        {
+            using (Process chattr = Process.Start("chattr", new[] { flag, path }))
+            {
+                chattr.WaitForExit();
+                Assert.Equal(0, chattr.ExitCode);
+            }
+        }
+
         public void Dispose()
         {
+            lockedFiles.ForEach(path => Chattr("-i", path));
             Environment.SetEnvironmentVariable("RIS_LOG_CONFIG", null);
             LogManager.ResetRepositoryConfiguration();
             Directory.Delete(Root, true);
