@@ -59,7 +59,7 @@ namespace CentralManagement.CommonLogic
             XmlWriterSettings settings = new XmlWriterSettings
             {
                 Indent = true,
-                IndentChars = ("\t"),
+                IndentChars = "\t",
                 NewLineOnAttributes = true,
                 Encoding = Encoding.UTF8
             };
@@ -133,8 +133,7 @@ namespace CentralManagement.CommonLogic
                 xmlWriter.WriteEndDocument();
                 xmlWriter.Close();
             }
-                string res = sb.ToString();
-            return res;
+            return sb.ToString();
         }
 
         /// <summary>
@@ -170,7 +169,7 @@ namespace CentralManagement.CommonLogic
             {
                 xmlWriter.WriteAttributeString(attributes[i, 0], attributes[i, 1]);
             }
-            if (endElement == true)
+            if (endElement)
             {
                 xmlWriter.WriteEndElement();
             }

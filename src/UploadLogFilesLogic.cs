@@ -169,7 +169,7 @@ namespace CentralManagement.CommonLogic
                 ///Episode Not Ended - need to upload from last time that CM Save the file, till now
                 DateTime? lastUploadDate = uploadComponent.LastUploadDate;    //When the CM really saved the file
                 DateTime now = DateTime.Now;
-                DateTime start = Convert.ToDateTime(currentEpisode.Start);
+                DateTime start = currentEpisode.Start;
                 DateTime fromDate = DateTime.Now;
 
                 // Only files from days before today are uploaded (up to yesterday), so each day is
@@ -179,9 +179,9 @@ namespace CentralManagement.CommonLogic
                 {
                     fromDate = start;
                 }
-                else if (lastUploadDate.HasValue && now.Date > Convert.ToDateTime(lastUploadDate.ToString()).Date) //There is a record of uploadLogFiles in SaveEpisodeLogFilesFile and it's not from today
+                else if (lastUploadDate.HasValue && now.Date > lastUploadDate.Value.Date) //There is a record of uploadLogFiles in SaveEpisodeLogFilesFile and it's not from today
                 {
-                    fromDate = Convert.ToDateTime(lastUploadDate.ToString());
+                    fromDate = lastUploadDate.Value;
                 }
                 else
                     return null;
@@ -209,8 +209,8 @@ namespace CentralManagement.CommonLogic
                 DateTime? lastUploadDate = uploadComponent.LastUploadDate;    //When the CM really saved the file
 
                 DateTime now = DateTime.Now;
-                DateTime start = Convert.ToDateTime(currentEpisode.Start);
-                DateTime end = Convert.ToDateTime(currentEpisode.End);
+                DateTime start = currentEpisode.Start;
+                DateTime end = currentEpisode.End.Value;
                 DateTime fromDate = end;
 
                 // Uploading stops once 3 calendar days have passed since the end; example: end on
@@ -225,9 +225,9 @@ namespace CentralManagement.CommonLogic
                     else //Have record
                     {
                         // An upload recorded after the end already covered the whole episode.
-                        if (Convert.ToDateTime(lastUploadDate) < end)  //Last upload before episode ended- upload until now
+                        if (lastUploadDate.Value < end)  //Last upload before episode ended- upload until now
                         {
-                            fromDate = Convert.ToDateTime(lastUploadDate.ToString());
+                            fromDate = lastUploadDate.Value;
                         }
                         else //Last upload after episode ended - dont do anything
                         {
@@ -265,7 +265,7 @@ namespace CentralManagement.CommonLogic
 
                     // Every upload of an episode goes to one folder named by its start, e.g. a
                     // start of 2020-03-05 14:30:00 gives "Episode_20200305_143000".
-                    var destinationFolder = currentEpisode.DestinationFolder + "Episode_" + Convert.ToDateTime(currentEpisode.Start).ToString("yyyyMMdd_HHmmss");
+                    var destinationFolder = currentEpisode.DestinationFolder + "Episode_" + currentEpisode.Start.ToString("yyyyMMdd_HHmmss");
 
                     String[] filesToUpload = Directory.GetFiles(logFilesDirectoryPath);
                     foreach (string fileName in filesToUpload)
