@@ -49,9 +49,9 @@ namespace CentralManagement.CommonLogic
                         }
                     }
                 }
-                foreach (var i in directory.GetDirectories())
+                foreach (var subdirectory in directory.GetDirectories())
                 {
-                    cleanUp(i);
+                    cleanUp(subdirectory);
                 }
             }
             catch (Exception ex)

@@ -215,8 +215,8 @@ namespace CentralManagement.CommonLogic
 
                 // Uploading stops once 3 calendar days have passed since the end; example: end on
                 // the 10th, the last upload possible is on the 12th.
-                TimeSpan t = now.Date - end.Date;
-                if (t.Days < 3)
+                TimeSpan sinceEnd = now.Date - end.Date;
+                if (sinceEnd.Days < 3)
                 {
                     if (!lastUploadDate.HasValue) //Dont have record of saving file
                     {
